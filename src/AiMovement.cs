@@ -253,20 +253,20 @@ public class AiMovement : MonoBehaviourPun, IPunObservable, IPunOwnershipCallbac
         photonView.RequestOwnership();
     }
 
-    void IPunOwnershipCallbacks.OnOwnershipRequest(PhotonView targetView, Player requestingPlayer){
+    void IPunOwnershipCallbacks.OnOwnershipRequest(PhotonView targetView, Photon.Realtime.Player requestingPlayer){
         if (targetView != photonView){
             return;
         }
         photonView.TransferOwnership(requestingPlayer);
     }
 
-    void IPunOwnershipCallbacks.OnOwnershipTransfered(PhotonView targetView, Player previousOwner){
+    void IPunOwnershipCallbacks.OnOwnershipTransfered(PhotonView targetView, Photon.Realtime.Player previousOwner){
         if (targetView != photonView){
             return;
         }
         Debug.Log("Ownership Transferred");
     }   
 
-    void IPunOwnershipCallbacks.OnOwnershipTransferFailed(PhotonView targetView, Player senderOfFailedRequest){
+    void IPunOwnershipCallbacks.OnOwnershipTransferFailed(PhotonView targetView, Photon.Realtime.Player senderOfFailedRequest){
     }
 }

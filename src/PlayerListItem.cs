@@ -9,8 +9,8 @@ public class PlayerListItem : MonoBehaviourPunCallbacks
     public TMP_Text PlayerType;
     
     
-    public Player player;
-    public void Setup(Player _player, int i)
+    public Photon.Realtime.Player player;
+    public void Setup(Photon.Realtime.Player _player, int i)
     {
         player = _player;
         text.text = player.NickName;
@@ -30,7 +30,7 @@ public class PlayerListItem : MonoBehaviourPunCallbacks
         }
     }
 
-    public override void OnPlayerLeftRoom(Player otherPlayer)
+    public override void OnPlayerLeftRoom(Photon.Realtime.Player otherPlayer)
     {
         if (player == otherPlayer)
         {
