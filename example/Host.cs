@@ -313,7 +313,6 @@ public class Host
         var playerCamera = Cam("Player Camera", true);
         var ghostCamera = Cam("Ghost Camera", true);
         var miniMapCam = Cam("MiniMap Camera", true);
-        miniMapCam.gameObject.SetActive(false);
 
         var canvas = New("Canvas").transform;
         var miniMap = New("MiniMap", canvas);
@@ -336,7 +335,7 @@ public class Host
         {
             var robot = New(name, null, x, y);
             View(robot);
-            Robot(robot, aiBullet, new[] { New(name + " Point 1", null, x + 3, y + 3).transform, New(name + " Point 2", null, x - 3, y - 3).transform });
+            Robot(robot, aiBullet, new[] { New(name + " Point 1", null, x, y + 1).transform, New(name + " Point 2", null, x, y - 1).transform });
         }
         foreach (var (name, x, y) in new[] { ("Chest 1", 4f, 0f), ("Chest 2", -4f, -4f) })
         {
@@ -362,7 +361,7 @@ public class Host
         manager.pv = View(m);
         (manager.sceneCamera, manager.playerCamera, manager.ghostCamera, manager.miniMapCam) = (sceneCamera, playerCamera, ghostCamera, miniMapCam);
         manager.playerSpawnPoint = New("Player Spawn").transform;
-        manager.ghostSpawnPoint = New("Ghost Spawn", null, 15, 6).transform;
+        manager.ghostSpawnPoint = New("Ghost Spawn", null, 15, 3).transform;
         manager.roomName = Text<TextMeshProUGUI>("Room Name", canvas, "");
         manager.playersJoined = Text<TextMeshProUGUI>("Players Joined", canvas, "0");
         manager.text = Text<TextMeshProUGUI>("Waiting", canvas, "Waiting for the other player");
