@@ -34,7 +34,7 @@ public class Host
         World.Step();
     }
 
-    public World this[string name] => name == "A" ? A : B;
+    public World this[string name] => World.All.First(w => w.Name == name);
 
     static void Main()
     {
