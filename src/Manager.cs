@@ -41,6 +41,12 @@ public class Manager : MonoBehaviourPunCallbacks
         pv.RPC("SetCount", RpcTarget.AllBuffered, AiCount);
         SpawnPlayer();
         PhotonNetwork.AutomaticallySyncScene = true;
+        foreach (Photon.Realtime.Player p in PhotonNetwork.PlayerList) OnPlayerEnteredRoom(p);
+    }
+
+    public override void OnPlayerEnteredRoom(Photon.Realtime.Player newPlayer)
+    {
+        Instantiate(playerPrefabUI, playerListContent).GetComponent<PlayerListItem>().Setup(newPlayer, System.Array.IndexOf(PhotonNetwork.PlayerList, newPlayer));
     }
 
     [PunRPC]
