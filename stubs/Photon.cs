@@ -16,7 +16,6 @@ namespace Photon.Realtime
         public string NickName;
         public int ActorNumber;
         public string UserId;
-        public override string ToString() => $"#{ActorNumber} '{NickName}'";
     }
 
     public class RoomOptions
