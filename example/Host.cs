@@ -55,14 +55,14 @@ public class Host
     public string Run(string line)
     {
         var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-        float Number(int i) => float.Parse(words[i].Split(' ')[0], CultureInfo.InvariantCulture);
+        var rest = words.Length > 2 ? words[2] : "";
+        float Number(string text, int i) => float.Parse(text.Split(' ')[i], CultureInfo.InvariantCulture);
         if (words[0] == "wait")
         {
-            for (int i = 0; i < Math.Max(1, (int)Math.Round(Number(1) / Time.deltaTime)); i++) World.Step();
+            for (int i = 0; i < Math.Max(1, (int)Math.Round(Number(words[1], 0) / Time.deltaTime)); i++) World.Step();
             return null;
         }
         var w = this[words[0]];
-        var rest = words.Length > 2 ? words[2] : "";
         string shown = null;
         w.Do(() =>
         {
@@ -70,8 +70,8 @@ public class Host
             {
                 case "type": var field = Live<TMP_InputField>(w).FirstOrDefault(); if (field) field.text = rest; break;
                 case "press": Press(w, rest); break;
-                case "keys": w.H = Number(2); w.V = float.Parse(rest.Split(' ')[1], CultureInfo.InvariantCulture); break;
-                case "mouse": w.Mouse = new Vector3(Number(2), float.Parse(rest.Split(' ')[1], CultureInfo.InvariantCulture)); break;
+                case "keys": w.H = Number(rest, 0); w.V = Number(rest, 1); break;
+                case "mouse": w.Mouse = new Vector3(Number(rest, 0), Number(rest, 1)); break;
                 case "click": w.MouseDown = true; break;
                 case "key": w.KeysDown.Add(Enum.Parse<KeyCode>(rest)); break;
                 case "load": PhotonNetwork.LoadLevel(int.Parse(rest)); break;

@@ -131,10 +131,11 @@ namespace Photon.Pun
 
         public void RequestOwnership()
         {
-            var room = PhotonNetwork.ClientOf(gameObject.world).room;
+            var me = PhotonNetwork.ClientOf(gameObject.world);
+            var room = me.room;
             if (room == null) return;
             var owner = room.clients.FirstOrDefault(c => c.LocalPlayer == Owner) ?? room.master;
-            var requester = PhotonNetwork.ClientOf(gameObject.world).LocalPlayer;
+            var requester = me.LocalPlayer;
             PhotonNetwork.Each(owner, ViewID, v =>
             {
                 foreach (var t in owner.targets.OfType<IPunOwnershipCallbacks>().ToList()) t.OnOwnershipRequest(v, requester);
