@@ -299,10 +299,12 @@ namespace Photon.Pun
             foreach (var o in c.room.clients.ToList()) Each(o, id, v => UnityEngine.Object.Destroy(v.gameObject));
         }
 
+        static IEnumerable<PhotonView> Views(World w) => w.Objects.SelectMany(o => o.components.OfType<PhotonView>());
+
         /// <summary>Runs an action on the view with that ID in the client's world, with that world current.</summary>
         internal static void Each(Client c, int viewId, Action<PhotonView> action)
         {
-            var view = c.world.Objects.SelectMany(o => o.components.OfType<PhotonView>()).FirstOrDefault(v => v.ViewID == viewId);
+            var view = Views(c.world).FirstOrDefault(v => v.ViewID == viewId);
             if (view) c.world.Do(() => action(view));
         }
 
@@ -357,7 +359,7 @@ namespace Photon.Pun
         {
             foreach (var room in rooms.Values.ToList())
                 foreach (var writer in room.clients.ToList())
-                    foreach (var view in writer.world.Objects.SelectMany(o => o.components.OfType<PhotonView>()).ToList())
+                    foreach (var view in Views(writer.world).ToList())
                     {
                         if (!view.isActiveAndEnabled || !view.IsMine) continue;
                         var observed = view.gameObject.components.OfType<IPunObservable>().ToList();
