@@ -33,7 +33,7 @@ public class AIHealthBar : MonoBehaviourPun
 
     private void Die(){
         if (pv.IsMine){
-            if (!gameObject.GetComponent<AiMovement>().isAi){
+            if (gameObject.GetComponent<AiMovement>().ghost != null){
                 StartCoroutine(gameObject.GetComponent<AiMovement>().Decapture(0.0f));
             }
             FindObjectOfType<Manager>().DecreaseCount();

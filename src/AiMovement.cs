@@ -24,7 +24,7 @@ public class AiMovement : MonoBehaviourPun, IPunObservable, IPunOwnershipCallbac
 
     private Vector2 movement;
 
-    private GameObject ghost;
+    public GameObject ghost;
  
     private Vector3 move;
 
@@ -190,7 +190,7 @@ public class AiMovement : MonoBehaviourPun, IPunObservable, IPunOwnershipCallbac
 
     void smoothMovement(){
         transform.position = Vector3.Lerp(transform.position, move, Time.deltaTime * 10);
-        transform.eulerAngles = Vector3.Lerp(transform.eulerAngles, smoothRot, Time.deltaTime * 10);
+        transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(smoothRot), Time.deltaTime * 10);
 
     }
 
@@ -200,7 +200,7 @@ public class AiMovement : MonoBehaviourPun, IPunObservable, IPunOwnershipCallbac
     }
 
     public IEnumerator Decapture(float time){
-        yield return new WaitForSeconds(time);
+        if (time > 0) yield return new WaitForSeconds(time);
         gameObject.GetComponent<AIPath>().enabled = true;
         sprite.material = Ai;
         pv.RPC("DecaptureMaterial", RpcTarget.Others);

@@ -41,9 +41,9 @@ public class Attack : MonoBehaviourPun
         }
     }
     [PunRPC]
-    public void SetActive(GameObject obj)
+    public void SetActive(int evol)
     {
-        obj.SetActive(true);
+        new[] { evol1, evol2, evol3 }[evol - 1].SetActive(true);
     }
 
 
@@ -66,17 +66,17 @@ public class Attack : MonoBehaviourPun
                 {
                     // Each level turns on one more muzzle on every client and adds it as a fire
                     // point, so level 3 fires from the base points plus 3 more.
-                    pv.RPC("SetActive", RpcTarget.All, evol1);
+                    pv.RPC("SetActive", RpcTarget.All, 1);
                     FirePoints.Add(evol1.GetComponent<Transform>());
                 }
                 else if (level == 2)
                 {
-                    pv.RPC("SetActive", RpcTarget.All, evol2);
+                    pv.RPC("SetActive", RpcTarget.All, 2);
                     FirePoints.Add(evol2.GetComponent<Transform>());
                 }
                 else if (level == 3)
                 {
-                    pv.RPC("SetActive", RpcTarget.All, evol3);
+                    pv.RPC("SetActive", RpcTarget.All, 3);
                     FirePoints.Add(evol3.GetComponent<Transform>());
                 }
                 ExpUI.value = 0;

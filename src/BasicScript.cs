@@ -24,7 +24,9 @@ public class BasicScript : MonoBehaviour
       vec = vec * Time.deltaTime * speed;
       Vector2 pos = new Vector2(rb.transform.position.x, rb.transform.position.y);
       rb.MovePosition(pos + vec);
+   }
 
+   private void Update() {
       if(Input.GetKeyDown(KeyCode.A)){
          StartCoroutine(SetOne());
       }

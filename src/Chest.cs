@@ -34,9 +34,7 @@ public class Chest : MonoBehaviourPun
 
     [PunRPC]
     public void syncColor(float val){
-        if (val == 1){
-            isCooldown = false;
-        }
+        isCooldown = val != 1;
         sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, val);
     }
 

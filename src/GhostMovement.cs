@@ -75,8 +75,8 @@ public class GhostMovement : MonoBehaviourPun, IPunObservable
     }
 
     IEnumerator Capture(){
-        yield return new WaitForSeconds(0.5f); 
         AiMovement aiMove = AiFound.GetComponent<AiMovement>();
+        yield return new WaitForSeconds(0.5f); 
         aiMove.gameObject.GetComponent<AIPath>().enabled = false;
         aiMove.cam = cam;
         aiMove.cam.GetComponent<CameraFollow>().Target = aiMove.gameObject.transform;

@@ -148,10 +148,10 @@ public class Manager : MonoBehaviourPunCallbacks
 
     public void PressHome()
     {
-        PhotonNetwork.Disconnect();
         // The RPC name must match decreaseCount exactly, because it differs from DecreaseCount
         // only by case.
         pv.RPC("decreaseCount", RpcTarget.AllBuffered);
+        PhotonNetwork.Disconnect();
         PhotonNetwork.AutomaticallySyncScene = false;
         PhotonNetwork.LoadLevel(0);
         

@@ -102,8 +102,7 @@ public class Player : MonoBehaviourPun, IPunObservable
     private void SmoothMovement()
     {
         transform.position = Vector3.Lerp(transform.position, smoothMove, Time.deltaTime * 10);
-        // Angles are lerped per component, so crossing 0/360 can spin the long way round.
-        transform.eulerAngles = Vector3.Lerp(transform.eulerAngles, smoothRot, Time.deltaTime * 10);
+        transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(smoothRot), Time.deltaTime * 10);
     }
 
     public void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)

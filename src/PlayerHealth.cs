@@ -33,7 +33,7 @@ public class PlayerHealth : MonoBehaviourPun
         }
         else if (pv.IsMine && Health < 0.5f)
         {
-            pv.RPC("SyncHealth", RpcTarget.AllBuffered);
+            pv.RPC("SyncHealth", RpcTarget.AllBuffered, regenSpeed * Time.deltaTime);
         }
     }
 
@@ -43,10 +43,10 @@ public class PlayerHealth : MonoBehaviourPun
     }
 
     [PunRPC]
-    public void SyncHealth()
+    public void SyncHealth(float regen)
     {
-        // Regen is scaled by each receiver's own deltaTime, and is not clamped.
-        Health += regenSpeed * Time.deltaTime; 
+        // Regen is scaled by the owner's deltaTime, so every client adds the same, and is not clamped.
+        Health += regen; 
         HealthBar.GetComponentInChildren<Slider>().value = Health;
     }
     [PunRPC]

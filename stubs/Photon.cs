@@ -308,41 +308,18 @@ namespace Photon.Pun
             if (view) c.world.Do(() => action(view));
         }
 
-        /// <summary>A GameObject argument travels as its path below the view's object, and is found again there.</summary>
-        class Path { public List<int> indices = new List<int>(); }
-
-        static object Pack(PhotonView view, object arg)
-        {
-            if (!(arg is GameObject go)) return arg;
-            var path = new Path();
-            for (var t = go.transform; t != view.transform; t = t.parent)
-            {
-                if (t.parent == null) return arg;
-                path.indices.Insert(0, t.parent.children.IndexOf(t));
-            }
-            return path;
-        }
-
-        static object Unpack(PhotonView view, object arg)
-        {
-            if (!(arg is Path path)) return arg;
-            var t = view.transform;
-            foreach (var i in path.indices) t = t.GetChild(i);
-            return t.gameObject;
-        }
-
         internal static void Rpc(PhotonView view, string method, RpcTarget target, object[] args)
         {
             var c = ClientOf(view.gameObject.world);
             if (c.room == null) { view.Invoke(method, args); return; }
-            var packed = args.Select(a => Pack(view, a)).ToArray();
-            if (target == RpcTarget.AllBuffered) c.room.buffer.Add(new Event { view = view.ViewID, method = method, args = packed });
+            var unsent = args.FirstOrDefault(a => a is UnityEngine.Object);
+            if (unsent != null) throw new ArgumentException($"RPC {method}: a {unsent.GetType().Name} can't be sent to other clients");
+            if (target == RpcTarget.AllBuffered) c.room.buffer.Add(new Event { view = view.ViewID, method = method, args = args });
             foreach (var o in c.room.clients.ToList())
-                if (target != RpcTarget.Others || o != c) Deliver(o, view.ViewID, method, packed);
+                if (target != RpcTarget.Others || o != c) Deliver(o, view.ViewID, method, args);
         }
 
-        static void Deliver(Client c, int viewId, string method, object[] packed) =>
-            Each(c, viewId, v => v.Invoke(method, packed.Select(a => Unpack(v, a)).ToArray()));
+        static void Deliver(Client c, int viewId, string method, object[] args) => Each(c, viewId, v => v.Invoke(method, args));
 
         /// <summary>After a scene load, a client that has just joined receives the room's buffered events.</summary>
         internal static void SceneLoaded(World w)

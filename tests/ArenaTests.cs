@@ -209,6 +209,14 @@ public class ArenaTests
     }
 
     [Fact]
+    public void TheCaptureHoldsWhenTheGhostMovesAwayDuringIt()
+    {
+        var host = Game.Arena().Do("B keys 0 -1", "wait 0.5", "B keys 0 0", "B key C", "B keys 0 1", "wait 0.5", "B keys 0 0", "wait 0.5");
+        Assert.False(host.B.Named("Ghost1").activeSelf);
+        Assert.Equal("Bob", host.A.Get<AiMovement>("Robot 1").pv.Owner.NickName);
+    }
+
+    [Fact]
     public void TheGhostDrivesTheCapturedAiShootsTheShooterAndLeavesWithC()
     {
         var host = Captured();
@@ -240,6 +248,20 @@ public class ArenaTests
     }
 
     [Fact]
+    public void ACapturedAiThatDiesGivesTheGhostBack()
+    {
+        var host = Captured();
+        var robot = host.A.Get<AIHealthBar>("Robot 1");
+        host.A.Do(() => robot.OnTakeDamage(1));
+        host.Do("wait 0.3");
+        Assert.Null(host.B.Named("Robot 1"));
+        Assert.True(host.A.Named("Ghost1").activeSelf);
+        var ghost = host.B.Named("Ghost1");
+        Assert.True(ghost.activeSelf);
+        Assert.Same(ghost.transform, host.B.Get<CameraFollow>("Ghost Camera").Target);
+    }
+
+    [Fact]
     public void AMachineDetectorWarnsTheShooterWhenTheGhostComesNear()
     {
         var host = Game.Arena().Do("B keys 0 1", "wait 2", "B keys 0 0", "wait 12");
@@ -265,6 +287,7 @@ public class ArenaTests
     {
         var host = Game.Arena().Do("B press home", "wait 0.1");
         Assert.Equal(0, host.B.Scene);
+        Assert.Contains("Players Joined: 1", host.A.Show());
         host.B.Do(() => Assert.False(PhotonNetwork.IsConnected));
         host.Do("A load 2", "wait 0.1", "A press home", "wait 0.1");
         Assert.Equal(0, host.A.Scene);
