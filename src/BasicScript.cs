@@ -39,8 +39,7 @@ public class BasicScript : MonoBehaviour
    }
 
    IEnumerator SetZero(){
-      float value;
-      value = mat.GetFloat("_Float");
+      float value = mat.GetFloat("_Float");
 
       while(value > 0f){
          value -= 0.01f;
@@ -50,8 +49,7 @@ public class BasicScript : MonoBehaviour
    }
 
    IEnumerator SetOne(){
-      float value;
-      value = mat.GetFloat("_Float");
+      float value = mat.GetFloat("_Float");
 
 
       while(value < 1f){
