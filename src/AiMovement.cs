@@ -238,14 +238,14 @@ public class AiMovement : MonoBehaviourPun, IPunObservable, IPunOwnershipCallbac
 
     void IPunObservable.OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info){
         if (stream.IsWriting){
-            object slot = new object[]{
+            object[] objArray = new object[]{
                     transform.position, transform.eulerAngles
             };
-            stream.SendNext(slot);
+            stream.SendNext(objArray);
         }else {
-            object[] slot = (object[])stream.ReceiveNext();
-            move = (Vector3)slot[0];
-            smoothRot = (Vector3)slot[1];
+            object[] objArray = (object[])stream.ReceiveNext();
+            move = (Vector3)objArray[0];
+            smoothRot = (Vector3)objArray[1];
         }
     }
 
