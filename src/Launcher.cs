@@ -161,7 +161,7 @@ public class Launcher : MonoBehaviourPunCallbacks
             // and are read by Manager.SpawnPlayer.
             Manager.playerCreated = true;
             Manager.ghostCreated = false;
-            FightingManager.playerPV = PhotonNetwork.LocalPlayer.UserId;
+            FightingManager.playerUserId = PhotonNetwork.LocalPlayer.UserId;
             // A room holds at most 2 players, one shooter and one ghost.
             PhotonNetwork.CreateRoom(RoomScreen.GetComponentInChildren<TMP_InputField>().text, new RoomOptions() { MaxPlayers = 2, PublishUserId = true});
         }
@@ -188,7 +188,7 @@ public class Launcher : MonoBehaviourPunCallbacks
             // Whoever joins is always the ghost. A 2-player room allows no third role.
             Manager.playerCreated = false;
             Manager.ghostCreated = true;
-            FightingManager.enemyPV = PhotonNetwork.LocalPlayer.UserId;
+            FightingManager.enemyUserId = PhotonNetwork.LocalPlayer.UserId;
             PhotonNetwork.JoinRoom(JoinScreen.GetComponentInChildren<TMP_InputField>().text);
         }
     }
